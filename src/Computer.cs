@@ -19,6 +19,8 @@ public class Computer : MonoBehaviour, IEvaluationDomainProvider {
 	public static Component o;
 	string oip;
 	EvaluationDomain evaluationDomain;
+	public string pingAddress = "74.125.224.72";
+	public string randomURL = "http://www.random.org/integers/?num=1&min=1&max=600000&col=1&base=10&format=plain&rnd=new";
 	
 	public IEnumerator Start () {
 		
@@ -26,13 +28,13 @@ public class Computer : MonoBehaviour, IEvaluationDomainProvider {
 		
 		o = this;
 		
-		Ping googPing = new Ping("74.125.224.72");
+		Ping googPing = new Ping(pingAddress);
 		while (!googPing.isDone)
 		{
 			yield return null;
 		}
 		
-		WWW randomGrab = new WWW("http://www.random.org/integers/?num=1&min=1&max=600000&col=1&base=10&format=plain&rnd=new");
+		WWW randomGrab = new WWW(randomURL);
 		yield return randomGrab;
 		
 		Random.seed = (int)(Time.time * Mathf.PI + googPing.time * 10 + UnityBuiltins.parseInt(randomGrab.text) / 10);

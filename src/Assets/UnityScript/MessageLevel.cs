@@ -1,0 +1,5 @@
+public enum MessageLevel {
+	Debug,
+	Normal,
+	Warning
+}
