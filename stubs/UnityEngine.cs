@@ -217,11 +217,7 @@ namespace UnityEngine {
 		public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
 	}
 	public struct Vector2 { public float x, y; }
-	public struct Color {
-		public float r, g, b;
-		public Color(float r, float g, float b) { this.r = r; this.g = g; this.b = b; }
-		public static Color green = new Color(0, 1, 0), gray = new Color(.5f, .5f, .5f), black = new Color(0, 0, 0);
-	}
+	public struct Color { public static Color green, gray, black; }
 	public class Ping {
 		public volatile bool isDone;
 		public int time = -1;
