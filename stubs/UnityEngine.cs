@@ -40,12 +40,12 @@ namespace UnityEngine {
 	public class MonoBehaviour : Behaviour { internal bool started; }
 	public class AudioSource : Behaviour { public float volume = 1; }
 	public class RPC : Attribute { }
-	public enum RPCMode { AllBuffered }
+	public enum RPCMode { Server, AllBuffered }
 	public class NetworkView : Behaviour {
 		public int group;
 		public virtual void RPC(string name, RPCMode mode, params object[] args) {
-			Network.Send(JsonSerializer.Serialize(args.Prepend(name)), null);
-			Engine.Receive(name, args);
+			if (mode == RPCMode.AllBuffered || !Network.isServer) Network.Send(JsonSerializer.Serialize(args.Prepend(name).Prepend(mode)), null);
+			if (mode == RPCMode.AllBuffered || Network.isServer) Engine.Receive(name, args);
 		}
 	}
 
@@ -154,9 +154,9 @@ namespace UnityEngine {
 		}
 		public static void Receive() {
 			while (isMessageQueueRunning && inbox.TryDequeue(out var message)) {
-				if (isServer) Send(message.line, message.from);
 				JsonElement[] e = JsonSerializer.Deserialize<JsonElement[]>(message.line);
-				Engine.Receive(e[0].GetString(), e.Skip(1).Select(a => a.ValueKind == JsonValueKind.Number ? (object)a.GetInt32() : a.GetString()).ToArray());
+				if (isServer && e[0].GetInt32() == (int)RPCMode.AllBuffered) Send(message.line, message.from);
+				Engine.Receive(e[1].GetString(), e.Skip(2).Select(a => a.ValueKind == JsonValueKind.Number ? (object)a.GetInt32() : a.GetString()).ToArray());
 			}
 		}
 	}

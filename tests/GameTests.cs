@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
+using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -81,6 +83,7 @@ public class GameTests {
 		Assert.Equal("Bank: No Such Account!", Type("balance 9.9.9.9 0"));
 		Assert.Equal("Bank: Transferred 30 To 1.2.3.4", Type($"transfer {ip} {bankPassword} 1.2.3.4 30"));
 		Assert.Equal("Bank: Insufficient Funds!", Type($"transfer {ip} {bankPassword} 1.2.3.4 71"));
+		Assert.Equal("Bank: Insufficient Funds!", Type($"transfer {ip} {bankPassword} 1.2.3.4 -30"));
 		Assert.Equal("Bank: No Such Account!", Type($"transfer {ip} {bankPassword} 9.9.9.9 1"));
 		Assert.Equal("Bank: Access Denied!", Type($"bankpassword {ip} 0 new"));
 		Assert.Equal("Bank: Password Changed", Type($"bankpassword {ip} {bankPassword} new"));
@@ -198,6 +201,12 @@ public class GameTests {
 		b.Await($"Bank: Received 30 From {Regex.Escape(players[0][0])}");
 		b.Type($"balance {players[1][0]} {players[1][1]}");
 		b.Await("Bank: Balance Is 130");
+		// A player who joins later is handed what the server kept, and no bank password is in it.
+		using TcpClient late = new TcpClient("127.0.0.1", 25000);
+		Thread.Sleep(500);
+		byte[] handed = new byte[65536];
+		string kept = Encoding.UTF8.GetString(handed, 0, late.GetStream().Read(handed));
+		Assert.All(players, p => Assert.DoesNotContain($"\"{p[1]}\"", kept));
 		a.Type("chat hi");
 		b.Await($"{Regex.Escape(players[0][0])}: hi");
 		server.Await($"{Regex.Escape(players[0][0])}: hi");

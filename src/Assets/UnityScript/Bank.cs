@@ -24,7 +24,7 @@ public class Bank : MonoBehaviour {
 	public virtual void Transfer(string ip, string password, string to, int amt) {
 		if (!Allowed(ip, password, ip)) return;
 		if (!balances.ContainsKey(to)) Respond(ip, "No Such Account!");
-		else if ((int)balances[ip] < amt) Respond(ip, "Insufficient Funds!");
+		else if (amt < 0 || (int)balances[ip] < amt) Respond(ip, "Insufficient Funds!");
 		else {
 			balances[ip] = (int)balances[ip] - amt;
 			balances[to] = (int)balances[to] + amt;

@@ -43,28 +43,28 @@ public class Info : MonoBehaviour {
 		UnityRuntimeServices.Invoke(CLog.o, "AddEntry", new object[] { MessageLevel.Debug, RuntimeServices.op_Addition(RuntimeServices.op_Addition(ip, ": "), message) }, typeof(MonoBehaviour));
 	}
 	public virtual void BankAccount(string ip, string password) {
-		networkView.RPC("BankAccountRPC", RPCMode.AllBuffered, new object[] { ip, password });
+		networkView.RPC("BankAccountRPC", RPCMode.Server, new object[] { ip, password });
 	}
 	[UnityEngine.RPC]
 	public virtual void BankAccountRPC(string ip, string password) {
 		if (Network.isServer) UnityRuntimeServices.Invoke(Bank.o, "BankAccount", new object[] { ip, password }, typeof(MonoBehaviour));
 	}
 	public virtual void BankTransfer(string ip, string password, string to, int amt) {
-		networkView.RPC("BankTransferRPC", RPCMode.AllBuffered, new object[] { ip, password, to, amt });
+		networkView.RPC("BankTransferRPC", RPCMode.Server, new object[] { ip, password, to, amt });
 	}
 	[UnityEngine.RPC]
 	public virtual void BankTransferRPC(string ip, string password, string to, int amt) {
 		if (Network.isServer) UnityRuntimeServices.Invoke(Bank.o, "Transfer", new object[] { ip, password, to, amt }, typeof(MonoBehaviour));
 	}
 	public virtual void BankBalance(string ip, string password, string respond) {
-		networkView.RPC("BankBalanceRPC", RPCMode.AllBuffered, new object[] { ip, password, respond });
+		networkView.RPC("BankBalanceRPC", RPCMode.Server, new object[] { ip, password, respond });
 	}
 	[UnityEngine.RPC]
 	public virtual void BankBalanceRPC(string ip, string password, string respond) {
 		if (Network.isServer) UnityRuntimeServices.Invoke(Bank.o, "Balance", new object[] { ip, password, respond }, typeof(MonoBehaviour));
 	}
 	public virtual void BankPassword(string ip, string password, string newPassword) {
-		networkView.RPC("BankPasswordRPC", RPCMode.AllBuffered, new object[] { ip, password, newPassword });
+		networkView.RPC("BankPasswordRPC", RPCMode.Server, new object[] { ip, password, newPassword });
 	}
 	[UnityEngine.RPC]
 	public virtual void BankPasswordRPC(string ip, string password, string newPassword) {
