@@ -1,5 +1,4 @@
-// Stand-in for UnityScript's runtime (UnityScript.Lang, UnityScript.Scripting) and Boo's (Boo.Lang.Runtime): the members the game's scripts call; Eval hands the code to Roslyn's C# scripting.
-using System;
+// Stand-in for UnityScript's runtime (UnityScript.Lang, UnityScript.Scripting): the members the game's scripts call; Eval hands the code to Roslyn's C# scripting.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -22,17 +21,8 @@ namespace UnityScript.Lang {
 		public void Clear() { items.Clear(); }
 		public IEnumerator GetEnumerator() { return items.GetEnumerator(); }
 	}
-	public static class UnityRuntimeServices {
-		public static object Invoke(object target, string name, object[] args, Type scriptBaseType) { return target.GetType().GetMethod(name).Invoke(target, args); }
-	}
 	public static class UnityBuiltins {
 		public static int parseInt(string value) { return int.Parse(value); }
-	}
-}
-
-namespace Boo.Lang.Runtime {
-	public static class RuntimeServices {
-		public static string op_Addition(string left, string right) { return left + right; }
 	}
 }
 

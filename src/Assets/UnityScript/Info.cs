@@ -1,7 +1,5 @@
 using System;
-using Boo.Lang.Runtime;
 using UnityEngine;
-using UnityScript.Lang;
 
 [Serializable]
 public class Info : MonoBehaviour {
@@ -11,10 +9,10 @@ public class Info : MonoBehaviour {
 	public static string ip;
 	[UnityEngine.RPC]
 	public virtual void RespondBRPC(string ip, string sender, string message) {
-		if (Info.ip == ip) UnityRuntimeServices.Invoke(Computer.o, "AddEntry", new object[] { RuntimeServices.op_Addition(RuntimeServices.op_Addition(sender, ": "), message) }, typeof(MonoBehaviour));
+		if (Info.ip == ip) ((Computer)Computer.o).AddEntry(sender + ": " + message);
 	}
 	public virtual void RespondB(string ip, string message) {
-		networkView.RPC("RespondBRPC", RPCMode.AllBuffered, new object[] { ip, "Bank", message });
+		networkView.RPC("RespondBRPC", RPCMode.AllBuffered, ip, "Bank", message);
 	}
 	[UnityEngine.RPC]
 	public virtual System.Collections.IEnumerator LoadLevelRPC(string level, int levelPrefix) {
@@ -29,46 +27,46 @@ public class Info : MonoBehaviour {
 		Network.SetSendingEnabled(0, true);
 	}
 	public virtual void LoadLevel(string level, int levelPrefix) {
-		networkView.RPC("LoadLevelRPC", RPCMode.AllBuffered, new object[] { level, levelPrefix });
+		networkView.RPC("LoadLevelRPC", RPCMode.AllBuffered, level, levelPrefix);
 	}
 	[NonSerialized]
 	public static int prefix;
 	[NonSerialized]
 	public static int lastLevelPrefix;
 	public virtual void AllChat(string ip, string message) {
-		networkView.RPC("AllChatRPC", RPCMode.AllBuffered, new object[] { ip, message });
+		networkView.RPC("AllChatRPC", RPCMode.AllBuffered, ip, message);
 	}
 	[UnityEngine.RPC]
 	public virtual void AllChatRPC(string ip, string message) {
-		UnityRuntimeServices.Invoke(CLog.o, "AddEntry", new object[] { MessageLevel.Debug, RuntimeServices.op_Addition(RuntimeServices.op_Addition(ip, ": "), message) }, typeof(MonoBehaviour));
+		((CLog)CLog.o).AddEntry(MessageLevel.Debug, ip + ": " + message);
 	}
 	public virtual void BankAccount(string ip, string password) {
-		networkView.RPC("BankAccountRPC", RPCMode.Server, new object[] { ip, password });
+		networkView.RPC("BankAccountRPC", RPCMode.Server, ip, password);
 	}
 	[UnityEngine.RPC]
 	public virtual void BankAccountRPC(string ip, string password) {
-		if (Network.isServer) UnityRuntimeServices.Invoke(Bank.o, "BankAccount", new object[] { ip, password }, typeof(MonoBehaviour));
+		if (Network.isServer) ((Bank)Bank.o).BankAccount(ip, password);
 	}
 	public virtual void BankTransfer(string ip, string password, string to, int amt) {
-		networkView.RPC("BankTransferRPC", RPCMode.Server, new object[] { ip, password, to, amt });
+		networkView.RPC("BankTransferRPC", RPCMode.Server, ip, password, to, amt);
 	}
 	[UnityEngine.RPC]
 	public virtual void BankTransferRPC(string ip, string password, string to, int amt) {
-		if (Network.isServer) UnityRuntimeServices.Invoke(Bank.o, "Transfer", new object[] { ip, password, to, amt }, typeof(MonoBehaviour));
+		if (Network.isServer) ((Bank)Bank.o).Transfer(ip, password, to, amt);
 	}
 	public virtual void BankBalance(string ip, string password, string respond) {
-		networkView.RPC("BankBalanceRPC", RPCMode.Server, new object[] { ip, password, respond });
+		networkView.RPC("BankBalanceRPC", RPCMode.Server, ip, password, respond);
 	}
 	[UnityEngine.RPC]
 	public virtual void BankBalanceRPC(string ip, string password, string respond) {
-		if (Network.isServer) UnityRuntimeServices.Invoke(Bank.o, "Balance", new object[] { ip, password, respond }, typeof(MonoBehaviour));
+		if (Network.isServer) ((Bank)Bank.o).Balance(ip, password, respond);
 	}
 	public virtual void BankPassword(string ip, string password, string newPassword) {
-		networkView.RPC("BankPasswordRPC", RPCMode.Server, new object[] { ip, password, newPassword });
+		networkView.RPC("BankPasswordRPC", RPCMode.Server, ip, password, newPassword);
 	}
 	[UnityEngine.RPC]
 	public virtual void BankPasswordRPC(string ip, string password, string newPassword) {
-		if (Network.isServer) UnityRuntimeServices.Invoke(Bank.o, "Password", new object[] { ip, password, newPassword }, typeof(MonoBehaviour));
+		if (Network.isServer) ((Bank)Bank.o).Password(ip, password, newPassword);
 	}
 	[NonSerialized]
 	public static UnityScript.Lang.Array sessions = new UnityScript.Lang.Array();

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using UnityScript.Lang;
 
 [Serializable]
 public class Loader : MonoBehaviour {
@@ -10,9 +9,9 @@ public class Loader : MonoBehaviour {
 	public Rect clientRect;
 	public Rect serverRect;
 	public virtual IEnumerator Start() {
-		UnityRuntimeServices.Invoke(CLog.o, "AddEntry", new object[] { MessageLevel.Normal, "Unity Booting..." }, typeof(MonoBehaviour));
+		((CLog)CLog.o).AddEntry(MessageLevel.Normal, "Unity Booting...");
 		yield return new WaitForSeconds(3);
-		UnityRuntimeServices.Invoke(CLog.o, "AddEntry", new object[] { MessageLevel.Normal, "Unity Booted || Status: NORMAL" }, typeof(MonoBehaviour));
+		((CLog)CLog.o).AddEntry(MessageLevel.Normal, "Unity Booted || Status: NORMAL");
 	}
 	public virtual void OnGUI() {
 		if (GUI.Button(clientRect, "Client")) Application.LoadLevel(clientLevel);
