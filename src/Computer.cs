@@ -45,20 +45,20 @@ public class Computer : MonoBehaviour, IEvaluationDomainProvider {
 		string r4 = Random.Range(0,255).ToString();
 		
 		Info.ip = r1 + "." + r2 + "." + r3 + "." + r4;
-		((dynamic)CLog.o).AddEntry(MessageLevel.Normal, "Your IP Adress Is - " + Info.ip);
+		((CLog)CLog.o).AddEntry(MessageLevel.Normal, "Your IP Adress Is - " + Info.ip);
 		
 		int bPass = Random.Range(1000,9999);
-		((dynamic)Info.o).BankAccount(Info.ip, bPass.ToString());
+		((Info)Info.o).BankAccount(Info.ip, bPass.ToString());
 		
-		((dynamic)CLog.o).AddEntry(MessageLevel.Normal, "Your Bank Password Is - " + bPass);
+		((CLog)CLog.o).AddEntry(MessageLevel.Normal, "Your Bank Password Is - " + bPass);
 		bPass = 0; // CLEAR
 		
 		cPass = Random.Range(1000,9999).ToString();
-		((dynamic)CLog.o).AddEntry(MessageLevel.Normal, "Your Computer Password Is - " + cPass);
+		((CLog)CLog.o).AddEntry(MessageLevel.Normal, "Your Computer Password Is - " + cPass);
 		
 		yield return new WaitForSeconds(1.5f);
 		
-		((dynamic)Info.o).AllChat("@", "Ip found at "+r1+"."+r2+"."+r3+"."+ new string('*', r4.Length));
+		((Info)Info.o).AllChat("@", "Ip found at "+r1+"."+r2+"."+r3+"."+ new string('*', r4.Length));
 		
 		oip = Info.ip;
 		
@@ -201,7 +201,7 @@ public class Computer : MonoBehaviour, IEvaluationDomainProvider {
 					if (m[1] == cPass)
 					{
 						AddEntry("Elevated To Root");
-						((dynamic)CLog.o).AddEntry(MessageLevel.Warning, "User local Elevated to Root Access!");
+						((CLog)CLog.o).AddEntry(MessageLevel.Warning, "User local Elevated to Root Access!");
 						elevated = true;
 					}
 					else AddEntry("Access Denied!");
@@ -221,19 +221,19 @@ public class Computer : MonoBehaviour, IEvaluationDomainProvider {
 			break;
 			
 			case "balance":
-				if (m.Length > 2) ((dynamic)Info.o).BankBalance(m[1], m[2], Info.ip);
+				if (m.Length > 2) ((Info)Info.o).BankBalance(m[1], m[2], Info.ip);
 			break;
 			
 			case "transfer":
-				if (m.Length > 4) ((dynamic)Info.o).BankTransfer(m[1], m[2], m[3], UnityBuiltins.parseInt(m[4]));
+				if (m.Length > 4) ((Info)Info.o).BankTransfer(m[1], m[2], m[3], UnityBuiltins.parseInt(m[4]));
 			break;
 			
 			case "bankpassword":
-				if (m.Length > 3) ((dynamic)Info.o).BankPassword(m[1], m[2], m[3]);
+				if (m.Length > 3) ((Info)Info.o).BankPassword(m[1], m[2], m[3]);
 			break;
 			
 			case "chat":
-				if (m.Length > 1) ((dynamic)Info.o).AllChat(Info.ip, JoinAt(new Array(m),1));
+				if (m.Length > 1) ((Info)Info.o).AllChat(Info.ip, JoinAt(new Array(m),1));
 			break;
 			
 			case "trigger":
@@ -316,8 +316,8 @@ public class Computer : MonoBehaviour, IEvaluationDomainProvider {
 			break;
 			
 			case "clearlog":
-				((dynamic)CLog.o).log.Clear();
-				((dynamic)CLog.o).y = 5;
+				((CLog)CLog.o).log.Clear();
+				((CLog)CLog.o).y = 5;
 			break;
 			
 			case "clear":
