@@ -353,11 +353,11 @@ public class Computer : MonoBehaviour, IEvaluationDomainProvider {
 	{
 		if (Info.ip == ip)
 		{
-			foreach (dynamic o in Info.sessions)
+			foreach (Session session in Info.sessions)
 			{
-				if (o.ip == sender)
+				if (session.ip == sender)
 				{
-					o.ParseCommand(cmd);
+					session.ParseCommand(cmd);
 				}
 			}
 		}
