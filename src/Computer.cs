@@ -84,9 +84,9 @@ public class Computer : MonoBehaviour, IEvaluationDomainProvider {
 		GUI.skin.settings.cursorColor = Color.green;
 		GUI.skin.settings.selectionColor = Color.gray;
 		
-		foreach (dynamic a in windows)
+		foreach (Window a in windows)
 		{
-			a.rect = GUI.Window(IndexOf(windows, (object)a)+50, (Rect)a.rect, new GUI.WindowFunction(UtilityWindow), a.name.ToString());
+			a.rect = GUI.Window(IndexOf(windows, a)+50, a.rect, new GUI.WindowFunction(UtilityWindow), a.name);
 		}
 		
 		GUI.backgroundColor = Color.black;
@@ -140,23 +140,23 @@ public class Computer : MonoBehaviour, IEvaluationDomainProvider {
 		
 		GUI.DragWindow(new Rect(0,0,10000,20));
 		
-		foreach (dynamic c in ((dynamic)windows[windowID-50]).controls)
+		foreach (Control c in ((Window)windows[windowID-50]).controls)
 		{
 			var ctype = c.type;
 			if (ctype == 0)
 			{
-				GUI.Label ((Rect)c.rect, (string)c.text);
+				GUI.Label (c.rect, c.text);
 			}
 			else if (ctype == 1)
 			{
-				if (GUI.Button ((Rect)c.rect, (string)c.text))
+				if (GUI.Button (c.rect, c.text))
 				{
-					Evaluator.Eval(new EvaluationContext(this), (string)c.command);
+					Evaluator.Eval(new EvaluationContext(this), c.command);
 				}
 			}
 			else if (ctype == 2)
 			{
-				c.text = GUI.TextField((Rect)c.rect, (string)c.text);
+				c.text = GUI.TextField(c.rect, c.text);
 			}
 			else Debug.LogError ("Error - Invalid Type");
 		}
