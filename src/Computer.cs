@@ -187,7 +187,7 @@ public class Computer : MonoBehaviour, IEvaluationDomainProvider {
 	
 	public void Command (string message) {
 		
-		string[] m = message.Split(" "[0]);
+		string[] m = message.Split(' ');
 		
 		switch(m[0])
 		{
